@@ -1,0 +1,5 @@
+using System.Data.SqlClient;
+
+namespace Zaldano.SqlBak
+{
+}
