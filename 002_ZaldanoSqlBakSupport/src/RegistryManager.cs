@@ -3,6 +3,9 @@ namespace Zaldano.SqlBak.Support
     using System;
     using System.Reflection;
     using Microsoft.Win32;
+    using ZALDANO.Common;
+    using ZALDANO.Data.CurrentApp;
+    using ZALDANO.Utility;
 
     /// <summary>
     /// Summary description for RegistryManager.

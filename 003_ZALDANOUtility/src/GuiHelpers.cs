@@ -1,4 +1,4 @@
-using ZALDANO.Logger;
+using ZALDANO;
 using System;
 using System.Windows.Forms;
 using ZALDANO.Data;

@@ -36,7 +36,7 @@ namespace ZALDANO.Utility {
 
 		private string CurrentRoot {
 			get {
-				return CurrentApp.EnumConfiguration.CurrentRootKey;
+				return EnumConfiguration.CurrentRootKey;
 			}
 		}
 

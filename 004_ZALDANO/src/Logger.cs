@@ -22,12 +22,12 @@ namespace ZALDANO
                     // EventLog.log and ZALDANO.log land beside the same file even though this is
                     // EventLog.
                     string location = Assembly.GetAssembly(typeof(ZALDANO.Logger)).Location;
-                    // Assumes a backslash exists in the path; with none, i is -1 and Substring
-                    // throws, which the catch turns into a debug message and leaves the logger
-                    // null.
-                    int i = location.LastIndexOf(@"\");
+                    // Assumes a directory separator exists in the path; with none, i is -1 and
+                    // Substring throws, which the catch turns into a debug message and leaves the
+                    // logger null.
+                    int i = location.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                     location = location.Substring(0,i);
-                    location += @"\EventLog.log";
+                    location += System.IO.Path.DirectorySeparatorChar + "EventLog.log";
                     _logger = new FileLogger(location);
                 }
             }
@@ -62,9 +62,9 @@ namespace ZALDANO
                 if(null == m_log)
                 {
                     string location = Assembly.GetAssembly(typeof(ZALDANO.Logger)).Location;
-                    int i = location.LastIndexOf(@"\");
+                    int i = location.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                     location = location.Substring(0,i);
-                    location += @"\ZALDANO.log";
+                    location += System.IO.Path.DirectorySeparatorChar + "ZALDANO.log";
                     m_log = new FileLogger( location );
                 }
             }

@@ -8,7 +8,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Zaldano.Core.Scheduler;
-using ZALDANO.Cryptography;
+using Zaldano.Core.Cryptography;
+using ZALDANO;
+using EventLog = ZALDANO.EventLog;
 
 namespace Zaldano.SqlBak
 {
@@ -762,8 +764,7 @@ namespace Zaldano.SqlBak
                 {
                     _connectionString = value;
                     // decrypt the database password so we can create/test the ConnectionString...
-                    ZALDANO.Cryptography.EncryptionWrapper e = new ZALDANO.Cryptography.EncryptionWrapper(
-                        EncryptionAlgorithm.Rijndael);
+                    EncryptionWrapper e = CryptoServer.GetEncryptionWrapper(EncryptionAlgorithm.Rijndael);
                     // The stored value stays encrypted, and only the SqlServer instance gets the
                     // decrypted string. SqlServer is null until this setter runs.
                     _sqlServer = new SqlServer(e.Decrypt(value));
@@ -837,8 +838,8 @@ namespace Zaldano.SqlBak
             {
                 if (value != _jobActive)
                 {
-                    // Changing this alone does not reschedule the timer.
                     _jobActive = value;
+                    ScheduleJob();
                     OnPropertyChanged("JobActive");
                 }
             }

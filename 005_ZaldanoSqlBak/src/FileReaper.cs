@@ -7,6 +7,7 @@ namespace Zaldano.SqlBak
     using System.Xml;
     using System.Reflection;
     using System.Globalization;
+    using ZALDANO;
 public class FileReaper
 	{
         #region Statics

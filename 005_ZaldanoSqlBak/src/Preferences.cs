@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using System.Reflection;
+using ZALDANO;
 
 #endregion
 

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Diagnostics;
 using System.Threading;
 using Zaldano.SqlBak.Installation;
+using ZALDANO;
 
 #endregion
 
@@ -40,11 +41,8 @@ namespace Zaldano.SqlBak
                         Assembly entryAssembly = Assembly.GetEntryAssembly();
                         string p = entryAssembly.Location;
                         
-                        // Keeps the trailing backslash, so the Format below yields a doubled
-                        // separator, such as "C:\App\\SqlBak.Configuration.xml", which Windows
-                        // paths tolerate.
-                        string path = p.Substring(0, p.LastIndexOf(@"\") + 1);
-                        string configFile = String.Format("{0}\\{1}", path, @"SqlBak.Configuration.xml");
+                        string path = Path.GetDirectoryName(p);
+                        string configFile = Path.Combine(path, @"SqlBak.Configuration.xml");
 
                         Debug.WriteLine(configFile);
 

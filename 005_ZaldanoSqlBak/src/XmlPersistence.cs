@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Linq;
 using Zaldano.Core.Cryptography;
 using Zaldano.SqlBak.Support;
+using ZALDANO;
 
 namespace Zaldano.SqlBak
 {
@@ -71,14 +72,15 @@ namespace Zaldano.SqlBak
 
             // OK to proceed with load
             LoadXmlDocument();
+            LoadSecuritySettings();
             LoadPreferences();
             LoadJobs();
             // This hash is the baseline used to tell external edits from unchanged rewrites.
             _lastFileHash = GetSha1ForFile();
 
             // Monitor the configuration file
-            string path = filePath.Substring(0, filePath.LastIndexOf(@"\"));
-            string file = filePath.Substring(filePath.LastIndexOf(@"\") + 1);
+            string path = Path.GetDirectoryName(filePath);
+            string file = Path.GetFileName(filePath);
             _fileWatcher = new FileSystemWatcher(path, file);
             _fileWatcher.IncludeSubdirectories = false;
             _fileWatcher.EnableRaisingEvents = true;
