@@ -206,6 +206,8 @@ namespace Zaldano.SqlBak
                         foreach (BackupJob job in BackupJobCollection.Instance)
                             job.IsNew = false;
                     }
+                    // Our own write is not an external edit: the watcher compares against this.
+                    _lastFileHash = GetSha1ForFile();
                 }
                 finally
                 {
