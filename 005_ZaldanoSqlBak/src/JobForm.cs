@@ -22,7 +22,7 @@ namespace Zaldano.SqlBak
         {
             _job = job;
             Text = job == null ? "New job" : "Job " + job.JobName;
-            ClientSize = new Size(560, 530);
+            ClientSize = new Size(560, 560);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
@@ -38,12 +38,12 @@ namespace Zaldano.SqlBak
 
             Button btnOk = new Button();
             btnOk.Text = "OK";
-            btnOk.Location = new Point(380, 495);
+            btnOk.Location = new Point(380, 525);
             btnOk.Click += new EventHandler(btnOk_Click);
             Controls.Add(btnOk);
             Button btnCancel = new Button();
             btnCancel.Text = "Cancel";
-            btnCancel.Location = new Point(470, 495);
+            btnCancel.Location = new Point(470, 525);
             btnCancel.DialogResult = DialogResult.Cancel;
             Controls.Add(btnCancel);
             AcceptButton = btnOk;
