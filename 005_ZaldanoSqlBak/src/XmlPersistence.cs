@@ -341,6 +341,8 @@ namespace Zaldano.SqlBak
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+        // One save can raise several events at once; one at a time, so a reload never runs twice.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private void FileWatcher_Changed(object sender, FileSystemEventArgs e)
         {
             // A write made by Flush raises this same event. Skipping it while flushing stops our
