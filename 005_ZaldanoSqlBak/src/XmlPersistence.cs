@@ -181,6 +181,8 @@ namespace Zaldano.SqlBak
         /// <summary>
         /// Flushes the Xml content back to its source file
         /// </summary>
+        // Jobs finish on their own threads; one flush at a time, never during a reload.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public void Flush()
         {
             if (!_iAmReloading)

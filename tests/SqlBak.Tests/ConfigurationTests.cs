@@ -88,7 +88,8 @@ namespace SqlBak.Tests
         {
             BackupJob job = _program.AddJob("Before edit", _program.ConnectionString("Sales", "Secret1"), _program.NewFolder());
             ManualResetEvent reloaded = new ManualResetEvent(false);
-            EventHandler handler = (sender, e) => reloaded.Set();
+            // One save can raise several events; the one that matters has read the whole file.
+            EventHandler handler = (sender, e) => { if (BackupJobCollection.Instance.Any(j => j.JobName == "After edit")) reloaded.Set(); };
             XmlPersistence.Instance.ExternalSystemUpdate += handler;
             try
             {
