@@ -120,6 +120,7 @@ namespace Zaldano.SqlBak
                     Preferences.Instance.OutgoingMailServer != string.Empty)
                 {
                     Emailer.SendEmail(Preferences.Instance.OutgoingMailServer,
+                        Preferences.Instance.SmtpPort,
                         string.Format("The SQLBak job '[{0}]' has failed. Please take any appropriate actions", JobName),
                         "SQLBak Job Failure",
                         Preferences.Instance.EmailAddress);
@@ -168,6 +169,7 @@ namespace Zaldano.SqlBak
                     Preferences.Instance.OutgoingMailServer != string.Empty)
                 {
                     Emailer.SendEmail(Preferences.Instance.OutgoingMailServer,
+                        Preferences.Instance.SmtpPort,
                         string.Format("The SQLBak job '[{0}]' has failed to run {1} times and is now suspended", JobName, CurrentJobFailures),
                         "SQLBak Job Suspended",
                         Preferences.Instance.EmailAddress);

@@ -134,7 +134,8 @@ namespace Zaldano.SqlBak
 
         private void Jobs_JobFailure(BackupJob sender, JobFailedEventArgs e)
         {
-            SetLastEvent(sender, "Failed: " + (e.Error == null ? string.Empty : e.Error.Message));
+            string error = e.Error == null ? string.Empty : e.Error.Message;
+            SetLastEvent(sender, "Failed: " + string.Join(" ", error.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)));
         }
 
         /// <summary>

@@ -93,7 +93,20 @@ namespace SqlBak.Tests
             XmlPersistence.Instance.ExternalSystemUpdate += handler;
             try
             {
-                File.WriteAllText(_program.ConfigFile, File.ReadAllText(_program.ConfigFile).Replace("\"Before edit\"", "\"After edit\""));
+                string edited = File.ReadAllText(_program.ConfigFile).Replace("\"Before edit\"", "\"After edit\"");
+                // The program may be reading the file after its own last write; try again, as an editor would.
+                for (int attempt = 1; ; attempt++)
+                {
+                    try
+                    {
+                        File.WriteAllText(_program.ConfigFile, edited);
+                        break;
+                    }
+                    catch (IOException) when (attempt < 20)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
                 Assert.True(reloaded.WaitOne(TimeSpan.FromSeconds(20)));
             }
             finally
