@@ -23,28 +23,13 @@ namespace ZALDANO.Common
     }
 
     /// <summary>
-    /// Display name and description of a role.
+    /// Display name and description of a role; it only marks the enum member.
     /// </summary>
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
     public class RoleAttribute : Attribute
     {
-        private string _name;
-        private string _description;
-
         public RoleAttribute(string name, string description)
         {
-            _name = name;
-            _description = description;
-        }
-
-        public string Name
-        {
-            get { return _name; }
-        }
-
-        public string Description
-        {
-            get { return _description; }
         }
     }
 
