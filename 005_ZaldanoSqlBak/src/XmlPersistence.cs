@@ -138,8 +138,10 @@ namespace Zaldano.SqlBak
         /// </summary>
         protected void LoadXmlDocument()
         {
-            _xmlDocument = new XmlDocument();
-            _xmlDocument.Load(_filePath);
+            // A file caught half written does not load, and the document in use stays.
+            XmlDocument xmlDocument = new XmlDocument();
+            xmlDocument.Load(_filePath);
+            _xmlDocument = xmlDocument;
         }
 
         protected void LoadPreferences()
@@ -387,12 +389,12 @@ namespace Zaldano.SqlBak
                         // raised by reloading from writing the half-loaded state back over the
                         // edited file.
                         _iAmReloading = true;
-                        // Both singletons are discarded before loading, so the reload rebuilds
-                        // them from the new document instead of merging into stale objects.
+                        LoadXmlDocument();
+                        // Both singletons are discarded once the new document has loaded, so the
+                        // reload rebuilds them from it instead of merging into stale objects.
                         BackupJobCollection.DisposeInstance();
                         Preferences.DisposeInstance();
 
-                        LoadXmlDocument();
                         LoadPreferences();
                         LoadJobs();
                     }
