@@ -14,13 +14,11 @@ namespace Zaldano.Core.Cryptography
     /// </summary>
     public class EncryptionWrapper
     {
-        private EncryptionAlgorithm _algorithm;
         private byte[] _key;
         private byte[] _iv;
 
         public EncryptionWrapper(EncryptionAlgorithm algorithm, byte[] key, byte[] iv)
         {
-            _algorithm = algorithm;
             _key = key;
             _iv = iv;
         }
@@ -46,12 +44,11 @@ namespace Zaldano.Core.Cryptography
         }
 
         /// <summary>
-        /// The block size follows the IV, so CreateConfig's 24-byte IV gives a 192-bit block.
+        /// Rijndael, the only algorithm; the block size follows the IV, so CreateConfig's 24-byte
+        /// IV gives a 192-bit block.
         /// </summary>
         private SymmetricAlgorithm CreateAlgorithm()
         {
-            if (_algorithm != EncryptionAlgorithm.Rijndael)
-                throw new NotSupportedException(_algorithm.ToString());
             RijndaelManaged rijndael = new RijndaelManaged();
             rijndael.BlockSize = _iv.Length * 8;
             rijndael.Key = _key;
