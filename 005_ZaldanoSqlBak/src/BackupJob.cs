@@ -264,8 +264,8 @@ namespace Zaldano.SqlBak
         /// <summary>
         /// The timer is stopped and cleared first so a reschedule replaces the earlier schedule
         /// instead of adding to it. An inactive or manual job ends up with nothing scheduled.
-        /// isRealJob false lets IsProposedJobValid test a schedule for an inactive job. IsManual
-        /// reflects the stored JobConfiguration, not the jobConfiguration argument.
+        /// isRealJob false lets IsProposedJobValid test a schedule for an inactive, new or manual
+        /// job: only a real job bails on IsManual, which reflects the stored JobConfiguration.
         /// </summary>
         private void ScheduleJob(ScheduleTimer timer, bool isRealJob, string jobConfiguration)
         {
@@ -278,7 +278,7 @@ namespace Zaldano.SqlBak
                 return;
             }
 
-            if (IsManual)
+            if (isRealJob && IsManual)
             {
                 // bail...
                 return;

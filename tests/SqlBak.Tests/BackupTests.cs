@@ -174,5 +174,13 @@ namespace SqlBak.Tests
             Assert.Equal("Cannot connect to the database, or cannot execute simple query", error);
             Assert.False(job.IsProposedJobValid(string.Empty, _program.ConnectionString("Missing", "Secret1"), out error));
         }
+
+        [Fact]
+        public void ProposedScheduleOfANewJobIsChecked()
+        {
+            string error;
+            Assert.False(new BackupJob().IsProposedJobValid("Weekly||Once||", _program.ConnectionString("Sales", "Secret1"), out error));
+            Assert.Equal("Cannot schedule job - Job configuration is not in proper format", error);
+        }
     }
 }
