@@ -101,8 +101,8 @@ namespace Zaldano.SqlBak
 
         /// <summary>
         /// Logs the failure and emails it if that is enabled, then raises JobFailure in finally so
-        /// handlers run even if logging or sending mail throws. A null exception is logged with
-        /// empty error text.
+        /// handlers run even if logging throws; a mail that cannot be sent is only logged. A null
+        /// exception is logged with empty error text.
         /// </summary>
         protected void OnJobFailure(Exception ex)
         {
@@ -125,6 +125,11 @@ namespace Zaldano.SqlBak
                         "SQLBak Job Failure",
                         Preferences.Instance.EmailAddress);
                 }
+            }
+            catch (Exception mailError)
+            {
+                // A mail that cannot be sent is logged; the failure is still reported below.
+                Logger.Log(mailError);
             }
             finally
             {
@@ -174,6 +179,10 @@ namespace Zaldano.SqlBak
                         "SQLBak Job Suspended",
                         Preferences.Instance.EmailAddress);
                 }
+            }
+            catch (Exception mailError)
+            {
+                Logger.Log(mailError);
             }
             finally
             {
@@ -348,13 +357,14 @@ namespace Zaldano.SqlBak
         public void Dispose()
         {
             _scheduleTimer.ClearJobs();
+            _scheduleTimer.Dispose();
         }
 
         /// <summary>
         /// This runs even when ServiceStatus.RunJobs is off, and the caller blocks until the worker
-        /// thread ends. Exceptions thrown inside RunSqlBak stay on that thread. This catch sees
-        /// only a failure to start the thread and reaping failures, and a reaping failure is only
-        /// logged because success is already true.
+        /// thread ends. RunSqlBak reports its own failures. This catch sees only a failure to start
+        /// the thread and reaping failures, and a reaping failure is only logged because success
+        /// is already true. Reaping runs only when AllowReaper is on and the backup succeeded.
         /// </summary>
         public void RunManual()
         {
@@ -365,8 +375,9 @@ namespace Zaldano.SqlBak
                 thread.Start();
                 thread.Join();
                 success = true;
-                // go reap files, if necessary...
-                FileReaper.Reap(GetRegexPatternForBakFile(), SaveToPath);
+                // go reap files, if necessary: a successful run has just reset the failure count.
+                if (AllowReaper && CurrentJobFailures == 0)
+                    FileReaper.Reap(GetRegexPatternForBakFile(), SaveToPath);
             }
             catch (Exception ex)
             {
@@ -392,8 +403,9 @@ namespace Zaldano.SqlBak
                     thread.Start();
                     thread.Join();
                     success = true;
-                    // go reap files, if necessary...
-                    FileReaper.Reap(GetRegexPatternForBakFile(), SaveToPath);
+                    // go reap files, if necessary: a successful run has just reset the failure count.
+                    if (AllowReaper && CurrentJobFailures == 0)
+                        FileReaper.Reap(GetRegexPatternForBakFile(), SaveToPath);
                 }
                 catch (Exception ex)
                 {
@@ -408,8 +420,8 @@ namespace Zaldano.SqlBak
 
         /// <summary>
         /// Runs on a worker thread. _isRunning mutes property notifications for the whole run. The
-        /// finally block clears it and sends one all-properties notification, even when a non-SQL
-        /// exception escapes.
+        /// finally block clears it and sends one all-properties notification, also after a non-SQL
+        /// error.
         /// </summary>
         private void RunSqlBak()
         {
@@ -460,8 +472,8 @@ namespace Zaldano.SqlBak
                     // database command here... 
                     try
                     {
-                        // Only SqlException is retried. Any other exception leaves RunSqlBak with
-                        // no failure event and no increase in the failure count.
+                        // Only SqlException is retried. Any other exception ends the run as a
+                        // failure in the catch below the loop.
                         SqlServer.ExecuteNonQuery(bakSql, timeout);
                         success = true;
                         // A success resets the count of consecutive failures.
@@ -506,6 +518,13 @@ namespace Zaldano.SqlBak
                         OnJobSuspended();
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                // Nothing catches on this thread above here: any other error is a failed run.
+                Logger.Log(ex);
+                OnJobFailure(ex);
+                CurrentJobFailures++;
             }
             finally
             {
@@ -812,7 +831,7 @@ namespace Zaldano.SqlBak
                 if (value != _allowReaper)
                 {
                     _allowReaper = value;
-                    OnPropertyChanged("UseReaper");
+                    OnPropertyChanged("AllowReaper");
                 }
             }
         }

@@ -49,10 +49,10 @@ namespace Zaldano.SqlBak
             if (pInfo.PropertyType.IsClass)
                 il.Emit(OpCodes.Castclass, pInfo.PropertyType);
             else if (pInfo.PropertyType == typeof(int))
-                il.EmitCall(OpCodes.Callvirt,
+                il.EmitCall(OpCodes.Call,
                     ConvertType.GetMethod("ToInt32", new Type[] { typeof(string) }), (Type[])null);
             else if (pInfo.PropertyType == typeof(bool))
-                il.EmitCall(OpCodes.Callvirt,
+                il.EmitCall(OpCodes.Call,
                     ConvertType.GetMethod("ToBoolean", new Type[] { typeof(string) }), (Type[])null);
             else
                 il.Emit(OpCodes.Unbox_Any, pInfo.PropertyType);

@@ -56,9 +56,17 @@ namespace Zaldano.SqlBak
             //Send the email using (SMTP)
             SmtpClient sc = new SmtpClient(mailServer, portNumber);
             sc.DeliveryMethod = SmtpDeliveryMethod.Network;
-            // Send is synchronous and throws SmtpException on delivery failure. Neither the client
-            // nor the message is disposed here.
-            sc.Send(msg);
+            // Send is synchronous and throws SmtpException on delivery failure. The client and the
+            // message are disposed either way.
+            try
+            {
+                sc.Send(msg);
+            }
+            finally
+            {
+                sc.Dispose();
+                msg.Dispose();
+            }
         }
     }
 }

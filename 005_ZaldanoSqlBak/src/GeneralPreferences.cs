@@ -72,13 +72,14 @@ namespace Zaldano.SqlBak
                 Preferences.Instance.SecondsBetweenRetries = Convert.ToInt32(nudWait.Value);
                 Preferences.Instance.UseSpecifiedTimeout = chkCommandTimeout.Checked;
                 Preferences.Instance.SqlCommandTimeout = Convert.ToInt32(nudCommandTimeout.Value);
+                // A bad port returns above and leaves the edits unsaved and the dialog dirty.
+                DataIsDirty = false;
             }
             finally
             {
                 // This is in finally so EndUpdate is paired with BeginUpdate even on the early
                 // return for a bad port.
                 Preferences.Instance.EndUpdate();
-                DataIsDirty = false;
             }
         }
 
@@ -125,7 +126,6 @@ namespace Zaldano.SqlBak
         private void btnSave_Click(object sender, EventArgs e)
         {
             SaveSettings();
-            DataIsDirty = false;
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
@@ -135,7 +135,8 @@ namespace Zaldano.SqlBak
 
         private void GeneralPreferences_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Cancel keeps the dialog open. No lets it close without saving.
+            // Cancel keeps the dialog open. No lets it close without saving. Yes saves and closes,
+            // unless the save failed.
             if (_dataDirty)
             {
                 DialogResult r = MessageBox.Show(this, "Settings have changed.\nDo you want to save your changes?", "Confirm", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Information);
@@ -148,7 +149,7 @@ namespace Zaldano.SqlBak
                 if (r == DialogResult.Yes)
                 {
                     SaveSettings();
-                    e.Cancel = true;
+                    e.Cancel = _dataDirty;
                 }
             }
         }

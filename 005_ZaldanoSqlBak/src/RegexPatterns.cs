@@ -9,5 +9,6 @@ namespace Zaldano.SqlBak
         public const string Password = @"(?:password|pwd) ?= ?([^;]*);?";
         public const string DataSource = @"(?:Data Source|Server) ?= ?([^;]*);?";
         public const string InitialCatalog = @"(?:database|initial catalog) ?= ?([^;]*);?";
+        public const string IntegratedSecurity = @"integrated security *= *(?:true|yes|sspi) *(?:;|$)";
     }
 }

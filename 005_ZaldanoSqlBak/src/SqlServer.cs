@@ -63,9 +63,9 @@ namespace Zaldano.SqlBak
             if (!Regex.IsMatch(connectionString, RegexPatterns.InitialCatalog, RegexOptions.IgnoreCase))
                 throw new ArgumentException(string.Format(ConnStringError, "connectionString", "catalog/database"));
 
-            // Any mention of "integrated security" counts as integrated, even when its value is
-            // false. In that case the user id and password are neither required nor parsed.
-            if (!connectionString.ToLower().Contains("integrated security"))
+            // Integrated security set to true, yes or sspi needs no user id and password, and they
+            // are not parsed.
+            if (!Regex.IsMatch(connectionString, RegexPatterns.IntegratedSecurity, RegexOptions.IgnoreCase))
             {
                 // For SQL Authentication
                 if (!Regex.IsMatch(connectionString, RegexPatterns.UserId, RegexOptions.IgnoreCase))
@@ -95,7 +95,7 @@ namespace Zaldano.SqlBak
             _initialCatalog = match.Groups[1].Value.Trim();
 
             // All the other remaining entries are for SQL Authentication connections
-            if (connectionString.ToLower().Contains("integrated security"))
+            if (Regex.IsMatch(connectionString, RegexPatterns.IntegratedSecurity, RegexOptions.IgnoreCase))
             {
                 _sqlAuthenticationMode = SqlAuthMode.Integrated;
             }

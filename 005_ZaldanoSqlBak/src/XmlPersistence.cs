@@ -192,16 +192,17 @@ namespace Zaldano.SqlBak
                 _iAmFlushing = true;
                 try
                 {
+                    // Replace the configuration and jobs nodes with the current content
+                    XmlNode configurationNode = XmlDocument.DocumentElement.SelectSingleNode("Configuration");
+                    XmlNode jobsNode = XmlDocument.DocumentElement.SelectSingleNode("Jobs");
+                    // ReplaceChild needs an existing Configuration and Jobs node under the
+                    // root. If either is missing, the old node is null and this throws. The
+                    // content is built before the writer empties the file.
+                    XmlDocument.DocumentElement.ReplaceChild(Preferences.Instance.ToXml(this.XmlDocument.DocumentElement), configurationNode);
+                    XmlDocument.DocumentElement.ReplaceChild(BackupJobCollection.Instance.ToXml(this.XmlDocument.DocumentElement), jobsNode);
+
                     using (XmlWriter xmlWriter = new XmlTextWriter(_filePath, Encoding.UTF8))
                     {
-                        // Replace the configuration and jobs nodes with the current content
-                        XmlNode configurationNode = XmlDocument.DocumentElement.SelectSingleNode("Configuration");
-                        XmlNode jobsNode = XmlDocument.DocumentElement.SelectSingleNode("Jobs");
-                        // ReplaceChild needs an existing Configuration and Jobs node under the
-                        // root. If either is missing, the old node is null and this throws.
-                        XmlDocument.DocumentElement.ReplaceChild(Preferences.Instance.ToXml(this.XmlDocument.DocumentElement), configurationNode);
-                        XmlDocument.DocumentElement.ReplaceChild(BackupJobCollection.Instance.ToXml(this.XmlDocument.DocumentElement), jobsNode);
-
                         // All updates to the XmlDocument have been made, write the content to the file
                         XmlDocument.WriteTo(xmlWriter);
 
@@ -397,6 +398,12 @@ namespace Zaldano.SqlBak
 
                         LoadPreferences();
                         LoadJobs();
+                    }
+                    catch (Exception ex)
+                    {
+                        // A file that does not load is logged; this runs on the watcher's thread,
+                        // where nothing else catches.
+                        Logger.Log(ex);
                     }
                     finally
                     {

@@ -80,6 +80,12 @@ namespace SqlBak.Tests
             Assert.True(job.SuspendedDueToError);
             Assert.True(suspended);
             BackupJobCollection.Instance.Remove(job);
+
+            // With no server set up the run fails the same way instead of ending the program.
+            BackupJob noServer = new BackupJob();
+            noServer.JobName = "No server";
+            noServer.RunManual();
+            Assert.Equal(1, noServer.CurrentJobFailures);
         }
 
         [Fact]
@@ -127,6 +133,18 @@ namespace SqlBak.Tests
             Assert.Contains(BackupName(10), left);
             Assert.Contains(BackupName(1), left);
             Assert.Contains("other_20200101000000.bak", left);
+
+            // Nothing is reaped with the reaper off, nor after a failed backup.
+            string old = BackupName(30);
+            File.WriteAllText(Path.Combine(folder, old), "old");
+            job.AllowReaper = false;
+            job.RunManual();
+            Assert.True(File.Exists(Path.Combine(folder, old)));
+            BackupJob failing = _program.AddJob("Failed before reaping", _program.ConnectionString("Sales", "wrong"), folder);
+            failing.FileReaper = job.FileReaper;
+            failing.RunManual();
+            Assert.True(File.Exists(Path.Combine(folder, old)));
+            BackupJobCollection.Instance.Remove(failing);
             BackupJobCollection.Instance.Remove(job);
         }
 
@@ -161,6 +179,9 @@ namespace SqlBak.Tests
             SqlServer integrated = new SqlServer("Data Source=db1;Initial Catalog=Sales;Integrated Security=SSPI");
             Assert.True(integrated.UseIntegratedSecurity);
             Assert.Equal(string.Empty, integrated.UserId);
+            SqlServer notIntegrated = new SqlServer("Data Source=db1;Initial Catalog=Sales;Integrated Security=false;User Id=sa;Password=x");
+            Assert.False(notIntegrated.UseIntegratedSecurity);
+            Assert.Equal("sa", notIntegrated.UserId);
 
             Assert.Throws<ArgumentNullException>(() => new SqlServer(string.Empty));
             Assert.Throws<ArgumentException>(() => new SqlServer("Initial Catalog=Sales;Integrated Security=SSPI"));

@@ -81,6 +81,13 @@ namespace SqlBak.Tests
 
             BackupJobCollection.Instance.Remove(job);
             Assert.DoesNotContain(Root().SelectNodes("Jobs/Job").Cast<XmlNode>(), n => Property(n, "N") == "Edited job");
+
+            // A job that cannot be written yet leaves the file as it was.
+            string before = File.ReadAllText(_program.ConfigFile);
+            BackupJob unfinished = new BackupJob();
+            Assert.ThrowsAny<Exception>(() => BackupJobCollection.Instance.Add(unfinished));
+            Assert.Equal(before, File.ReadAllText(_program.ConfigFile));
+            BackupJobCollection.Instance.Remove(unfinished);
         }
 
         [Fact]

@@ -21,29 +21,33 @@ namespace SqlBak.Tests
         [Fact]
         public void FailedRunIsMailedThroughTheSavedPort()
         {
-            using (SimpleSmtpServer smtp = SimpleSmtpServer.Start())
+            Preferences.Instance.AllowRetryOnFailure = false;
+            Preferences.Instance.AllowTemporySuspend = false;
+            Preferences.Instance.AllowEmailOnFailure = true;
+            Preferences.Instance.EmailAddress = "ops@example.org";
+            Preferences.Instance.OutgoingMailServer = "127.0.0.1";
+            BackupJob job = _program.AddJob("Mailing job", _program.ConnectionString("Sales", "wrong"), _program.NewFolder());
+            try
             {
-                Preferences.Instance.AllowRetryOnFailure = false;
-                Preferences.Instance.AllowTemporySuspend = false;
-                Preferences.Instance.AllowEmailOnFailure = true;
-                Preferences.Instance.EmailAddress = "ops@example.org";
-                Preferences.Instance.OutgoingMailServer = "127.0.0.1";
-                Preferences.Instance.SmtpPort = smtp.Configuration.Port;
-                BackupJob job = _program.AddJob("Mailing job", _program.ConnectionString("Sales", "wrong"), _program.NewFolder());
-                try
+                using (SimpleSmtpServer smtp = SimpleSmtpServer.Start())
                 {
+                    Preferences.Instance.SmtpPort = smtp.Configuration.Port;
                     job.RunManual();
-                }
-                finally
-                {
-                    Preferences.Instance.AllowEmailOnFailure = false;
-                    BackupJobCollection.Instance.Remove(job);
+
+                    SmtpMessage mail = Assert.Single(smtp.ReceivedEmail);
+                    Assert.Equal("SQLBak Job Failure", mail.Subject);
+                    Assert.Contains("Mailing job", mail.MessageParts[0].BodyData);
+                    Assert.Equal("ops@example.org", Assert.Single(mail.ToAddresses).Address);
                 }
 
-                SmtpMessage mail = Assert.Single(smtp.ReceivedEmail);
-                Assert.Equal("SQLBak Job Failure", mail.Subject);
-                Assert.Contains("Mailing job", mail.MessageParts[0].BodyData);
-                Assert.Equal("ops@example.org", Assert.Single(mail.ToAddresses).Address);
+                // The mail server is gone: the mail fails and the failure still counts.
+                job.RunManual();
+                Assert.Equal(2, job.CurrentJobFailures);
+            }
+            finally
+            {
+                Preferences.Instance.AllowEmailOnFailure = false;
+                BackupJobCollection.Instance.Remove(job);
             }
         }
 
