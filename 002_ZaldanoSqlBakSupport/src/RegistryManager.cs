@@ -90,16 +90,22 @@ namespace Zaldano.SqlBak.Support
                 rk = CurrentKey.OpenSubKey(sk, true);
                 if (rk == null)
                 {
-                    CurrentKey.CreateSubKey(sk);
-                    // CreateSubKey's result is not kept, so the key is opened again with write
-                    // access before the value is set.
+                    // The key CreateSubKey returns is closed at once, and the key is opened again
+                    // with write access before the value is set.
+                    CurrentKey.CreateSubKey(sk).Close();
                     rk = CurrentKey.OpenSubKey(sk, true);
                 }
-                // set the value
-                rk.SetValue(key, value);
-                // close the key
-                if (rk != null)
-                    rk.Close();
+                try
+                {
+                    // set the value
+                    rk.SetValue(key, value);
+                }
+                finally
+                {
+                    // close the key
+                    if (rk != null)
+                        rk.Close();
+                }
             }
         }
 

@@ -65,18 +65,21 @@ namespace ZALDANO.Utility {
 		}
 
 		/// <summary>
-		/// Creates sk when it does not exist yet, then reopens it writable, because CreateSubKey's
-		/// returned key is not used here.
+		/// Creates sk when it does not exist yet, closing the key CreateSubKey returns, then
+		/// reopens it writable.
 		/// </summary>
 		public void SetValue(string sk, string key, object value) {
 			lock( _lock ) {
 				RegistryKey rk = CurrentKey.OpenSubKey(sk,true);
 				if( rk == null ) {
-					CurrentKey.CreateSubKey(sk);
+					CurrentKey.CreateSubKey(sk).Close();
 					rk = CurrentKey.OpenSubKey(sk,true);
 				}
-                rk.SetValue(key, value);
-				if ( rk != null ) rk.Close();
+				try {
+					rk.SetValue(key, value);
+				} finally {
+					if ( rk != null ) rk.Close();
+				}
 			}
 		}
 

@@ -86,9 +86,9 @@ namespace ZALDANO
             }
             catch(System.Exception ex)
             {
-                // If m_log is null, this call throws from inside the catch and the exception
-                // leaves LogFormat.
-                m_log.LogError(ex);
+                // With no file logger the error is dropped instead of thrown from here.
+                if( null != m_log)
+                    m_log.LogError(ex);
             }
         }
         public static void Log(object o)
