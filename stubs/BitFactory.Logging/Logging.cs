@@ -1,5 +1,5 @@
 // Stand-in for the BitFactory.Logging library, which no package registry here serves: only the
-// members that 004 Logger.cs calls, each writing a dated line to a file.
+// members that src/ZALDANO/Logger.cs calls, each writing a dated line to a file.
 namespace BitFactory.Logging
 {
     using System;
