@@ -3,6 +3,11 @@ using System.IO;
 
 namespace Zaldano.SqlBak
 {
+    /// <summary>
+    /// Picks a date from a backup file, for example to sort or filter by it.
+    /// </summary>
+    public delegate DateTime GetDateTimeDelegate(BackupFile item);
+
     public class BackupFile
     {
         private FileInfo _fileInfo;

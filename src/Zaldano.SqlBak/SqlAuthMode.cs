@@ -28,9 +28,4 @@ namespace Zaldano.SqlBak
         /// </summary>
         Unknown
     }
-
-    /// <summary>
-    /// Picks a date from a backup file, for example to sort or filter by it.
-    /// </summary>
-    public delegate DateTime GetDateTimeDelegate(BackupFile item);
 }
