@@ -733,7 +733,7 @@ namespace Zaldano.SqlBak
                     // Null or empty marks the job as manual. Any change reschedules at once,
                     // including during FromXml. If ScheduleJob throws, the new value stays stored
                     // and JobConfigurationChanged still fires.
-                    _isManual = (string.IsNullOrEmpty(value)) ? true : false;
+                    _isManual = string.IsNullOrEmpty(value);
                     _jobConfiguration = value;
                     OnPropertyChanged("JobConfiguration");
                     OnJobConfigurationChanged();

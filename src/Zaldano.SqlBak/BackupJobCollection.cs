@@ -207,31 +207,31 @@ namespace Zaldano.SqlBak
         void OnJobSuspended(BackupJob sender)
         {
             if (this.m_JobSuspended != null)
-                this.m_JobSuspended.Invoke((BackupJob) sender);
+                this.m_JobSuspended.Invoke(sender);
         }
 
         void OnJobConfigurationChanged(BackupJob sender)
         {
             if (this.m_ConfigurationChanged != null)
-                this.m_ConfigurationChanged.Invoke((BackupJob) sender);
+                this.m_ConfigurationChanged.Invoke(sender);
         }
 
         void OnJobRunning(BackupJob sender)
         {
             if (this.m_JobRunning != null)
-                this.m_JobRunning.Invoke((BackupJob) sender);
+                this.m_JobRunning.Invoke(sender);
         }
 
         void OnJobFailure(BackupJob sender, JobFailedEventArgs e)
         {
             if (this.m_JobFailure != null)
-                this.m_JobFailure.Invoke((BackupJob) sender, e);
+                this.m_JobFailure.Invoke(sender, e);
         }
 
         void OnJobSuccess(BackupJob sender)
         {
             if (this.m_JobSuccess != null)
-                this.m_JobSuccess.Invoke((BackupJob) sender);
+                this.m_JobSuccess.Invoke(sender);
         }
 
         #endregion

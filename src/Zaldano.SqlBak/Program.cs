@@ -38,10 +38,7 @@ namespace Zaldano.SqlBak
                         // Must be set before configuration is loaded or any window opens.
                         CurrentContext.Execution = ExecutionContext.Client;
 
-                        Assembly entryAssembly = Assembly.GetEntryAssembly();
-                        string p = entryAssembly.Location;
-                        
-                        string path = Path.GetDirectoryName(p);
+                        string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                         string configFile = Path.Combine(path, @"SqlBak.Configuration.xml");
 
                         Debug.WriteLine(configFile);
