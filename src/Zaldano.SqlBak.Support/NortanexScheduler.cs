@@ -47,7 +47,7 @@ namespace Zaldano.SqlBak.Support
 
         private Frequency _frequency;
         private IntervalType _interval;
-        private IntervalUnit _intervalType;
+        private IntervalUnit _intervalUnit;
 
         /// <summary>
         /// Clean up any resources being used.
@@ -595,11 +595,11 @@ namespace Zaldano.SqlBak.Support
                         // the third part, which is how the setter tells weekly from interval. With
                         // no weekday checked the third part is empty and the setter rejects the
                         // string, since only two non-empty parts remain.
-                        if (chkMonday.Checked) timeString += 1.ToString() + "," + RunOnceTimeStr + "|";
-                        if (chkTuesday.Checked) timeString += 2.ToString() + "," + RunOnceTimeStr + "|";
-                        if (chkWednesday.Checked) timeString += 3.ToString() + "," + RunOnceTimeStr + "|";
-                        if (chkThursday.Checked) timeString += 4.ToString() + "," + RunOnceTimeStr + "|";
-                        if (chkFriday.Checked) timeString += 5.ToString() + "," + RunOnceTimeStr + "|";
+                        if (chkMonday.Checked) timeString += (int)Days.Monday + "," + RunOnceTimeStr + "|";
+                        if (chkTuesday.Checked) timeString += (int)Days.Tuesday + "," + RunOnceTimeStr + "|";
+                        if (chkWednesday.Checked) timeString += (int)Days.Wednesday + "," + RunOnceTimeStr + "|";
+                        if (chkThursday.Checked) timeString += (int)Days.Thursday + "," + RunOnceTimeStr + "|";
+                        if (chkFriday.Checked) timeString += (int)Days.Friday + "," + RunOnceTimeStr + "|";
                     }
                     else if (_frequency == Frequency.Daily)
                     {
@@ -653,9 +653,7 @@ namespace Zaldano.SqlBak.Support
                             foreach (string day in days)
                             {
                                 string[] parts = day.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                                int d = int.Parse(parts[0]);
-                                string t = parts[1];
-                                Days currentDay = (Days)d;
+                                Days currentDay = (Days)int.Parse(parts[0]);
 
                                 if (currentDay == Days.Monday) chkMonday.Checked = true;
                                 if (currentDay == Days.Tuesday) chkTuesday.Checked = true;
@@ -665,7 +663,7 @@ namespace Zaldano.SqlBak.Support
 
                                 // Every day entry sets the same picker, so the time of the last
                                 // entry is the one kept.
-                                dtpOccursOnce.Value = DateTime.Parse(t);
+                                dtpOccursOnce.Value = DateTime.Parse(parts[1]);
                             }
                         }
                         else if (config[2].Contains(","))
@@ -677,15 +675,15 @@ namespace Zaldano.SqlBak.Support
                             // Sixty minutes or more is restored as hours using integer division:
                             // 120 gives 2 hours, 90 gives 1 hour. Below 60 the value goes to
                             // nudMinutes, which only accepts 15 to 55. Setting SelectedValue
-                            // raises SelectedIndexChanged, and that handler updates _intervalType.
+                            // raises SelectedIndexChanged, and that handler updates _intervalUnit.
                             if (interval >= 60)
                             {
-                                cboIntervalType.SelectedValue = 0;
+                                cboIntervalType.SelectedValue = (int)IntervalUnit.Hours;
                                 nudHours.Value = (interval / 60);
                             }
                             else
                             {
-                                cboIntervalType.SelectedValue = 1;
+                                cboIntervalType.SelectedValue = (int)IntervalUnit.Minutes;
                                 nudMinutes.Value = interval;
                             }
 
@@ -825,8 +823,8 @@ namespace Zaldano.SqlBak.Support
             {
                 // Hours are stored as minutes: 3 hours gives 180. The largest value, 23 × 60 =
                 // 1380, fits in Int16.
-                if (_intervalType == IntervalUnit.Hours) return Convert.ToInt16(nudHours.Value * 60);
-                else if (_intervalType == IntervalUnit.Minutes) return Convert.ToInt16(nudMinutes.Value);
+                if (_intervalUnit == IntervalUnit.Hours) return Convert.ToInt16(nudHours.Value * 60);
+                else if (_intervalUnit == IntervalUnit.Minutes) return Convert.ToInt16(nudMinutes.Value);
                 else throw new Exception("Can't extract interval data");
             }
         }
@@ -929,8 +927,8 @@ namespace Zaldano.SqlBak.Support
 
             // Value 0 means hours and 1 means minutes. The selection handler casts it to
             // IntervalUnit, and the ConfigurationString setter uses the same numbers.
-            array.Add(new DictionaryEntry("Hour(s)", 0));
-            array.Add(new DictionaryEntry("Minute(s)", 1));
+            array.Add(new DictionaryEntry("Hour(s)", (int)IntervalUnit.Hours));
+            array.Add(new DictionaryEntry("Minute(s)", (int)IntervalUnit.Minutes));
             
             cboIntervalType.DataSource = array;
             cboIntervalType.DisplayMember = "Key";
@@ -947,7 +945,7 @@ namespace Zaldano.SqlBak.Support
         private void SetDefaults()
         {
             rdoOccursOnce.Checked = true;
-            cboIntervalType.SelectedValue = 0;
+            cboIntervalType.SelectedValue = (int)IntervalUnit.Hours;
             dtpOccursOnce.Value = DateTime.Now;
             dtpStartTime.Value = DateTime.Now;
             // Only the time of day of this picker is written to the configuration.
@@ -1029,14 +1027,14 @@ namespace Zaldano.SqlBak.Support
             // The chosen NumericUpDown is moved to the same spot, so the two share one place on
             // the panel.
             int selectedValue = Convert.ToInt32(((DictionaryEntry)cboIntervalType.SelectedItem).Value);
-            if (selectedValue == 0)
+            if (selectedValue == (int)IntervalUnit.Hours)
             {
                 nudMinutes.Enabled = nudMinutes.Visible = false;
                 nudHours.Enabled = nudHours.Visible = true;
                 nudHours.Location = new System.Drawing.Point(5, 5);
                 nudHours.BringToFront();
             }
-            else if (selectedValue == 1)
+            else if (selectedValue == (int)IntervalUnit.Minutes)
             {
                 nudHours.Enabled = nudHours.Visible = false;
                 nudMinutes.Enabled = nudMinutes.Visible = true;
@@ -1044,7 +1042,7 @@ namespace Zaldano.SqlBak.Support
                 nudHours.BringToFront();
             }
 
-            _intervalType = (IntervalUnit)selectedValue;
+            _intervalUnit = (IntervalUnit)selectedValue;
             RaiseConfigurationChangedEvent();
         }
 
