@@ -225,10 +225,7 @@ namespace Zaldano.Core.Scheduler
                 Arm();
             }
             foreach (KeyValuePair<Delegate, DateTime> tick in due)
-            {
-                KeyValuePair<Delegate, DateTime> call = tick;
-                ThreadPool.QueueUserWorkItem(state => call.Key.DynamicInvoke(call.Value));
-            }
+                ThreadPool.QueueUserWorkItem(state => tick.Key.DynamicInvoke(tick.Value));
         }
     }
 }
